@@ -18,21 +18,16 @@ using System.Windows.Forms;
 using DockForms;
 using DrawToolLib;
 using HMark.Hepler;
-using symeDexFormBase;
 using Microsoft.Win32;
 using MultiLingual;
-using NPOI.HSSF.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PublicTool.Forms;
 using PublicTool.HeplerClass;
 using SignInHelper;
 using Tools;
-using TSCErrorCode;
-using TsclibNET;
 using WeifenLuo.WinFormsUI.Docking;
 using XmlWorkShop;
-using Print = PrinterManager.Print;
 using Panel = System.Windows.Forms.Panel;
 using Button = System.Windows.Forms.Button;
 using HeplerClass = PublicTool.HeplerClass;
@@ -41,6 +36,38 @@ namespace HMark
 {
     public partial class MainForm : Form
     {
+        private DocManager docManager;
+        private DrawArea currentDrawArea;
+        private string m_UserId = "";
+        private string userName = "";
+        private string url = "";
+        private DockContent navigation;
+        private ListBox navigationList;
+
+        private string CurrentLanguage => MultiLingual.Default._DefaultLanguage;
+
+        public MainForm()
+        {
+            InitializeComponent();
+            docManager = new DocManager();
+        }
+
+        private void MainForm_Load(object sender, EventArgs e)
+        {
+            new LabelDoc("Label1" + MultiLingual.Default.Suffix).Show(dockPanel, DockState.Document);
+            OnCreateNavigation();
+            OnAddNavigation();
+            VisitorLogin();
+            BuryingPoint();
+            new Thread(RefreshDataSourcesLoop) { IsBackground = true }.Start();
+        }
+
+        private void DockPanel_ActiveDocumentChanged(object sender, EventArgs e)
+        {
+            currentDrawArea = (dockPanel.ActiveDocument as LabelDoc)?.DrawArea;
+            docManager.DrawArea = currentDrawArea;
+        }
+
         #region 菜单种种
 
         private void MenuItemFileSave_Click(object sender, EventArgs e)
@@ -94,6 +121,50 @@ namespace HMark
             }
         }
 
+
+        /// <summary>
+        /// Saves the active document to its file.
+        /// </summary>
+        private void SaveFile()
+        {
+            LabelDoc doc = (LabelDoc)dockPanel.ActiveDocument;
+            Hepler.Preview.Save(docManager, doc.FileName, doc.OpentFilePath, doc);
+        }
+
+        #endregion
+
+        #region 导航
+
+        private void CreateNavigation()
+        {
+            navigationList = new ListBox { Dock = DockStyle.Fill, DisplayMember = "FileName" };
+            navigationList.DoubleClick += (s, e) => OnGuideNavigation();
+            navigation = new DockContent { Text = "Labels" };
+            navigation.Controls.Add(navigationList);
+        }
+
+        private void AddNavigation()
+        {
+            navigation.Show(dockPanel, DockState.DockLeft);
+            // Under Mono the auto-hide strip is drawn over a side pane until the pane is brought
+            // to the front.
+            navigation.Pane.DockWindow.BringToFront();
+            SetExplorerForm();
+        }
+
+        /// <summary>
+        /// Refills the navigation list with every open label.
+        /// </summary>
+        private void SetExplorerForm()
+        {
+            navigationList.Items.Clear();
+            navigationList.Items.AddRange(dockPanel.Documents.OfType<LabelDoc>().ToArray());
+        }
+
+        private void GuideNavigation()
+        {
+            (navigationList.SelectedItem as LabelDoc)?.Activate();
+        }
 
         #endregion
 
@@ -150,6 +221,25 @@ namespace HMark
 
 
         #region 用户登录 功能
+
+        private void BtnUserSetting_Click(object sender, EventArgs e)
+        {
+            // 登录或切换用户
+            if (HMark.SignIn.LogIn.Signin(CurrentLanguage, BackColor, out _, out string userId, out _, out _, out _, out _, out string name))
+            {
+                Post.CloudUserid = m_UserId = userId;
+                userName = name;
+                SwitchUserConfiguration(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The tool tip of the avatar button names who is signed in.
+        /// </summary>
+        private void SetStateOfControl()
+        {
+            toolTip.SetToolTip(BtnUserSetting, string.IsNullOrEmpty(Post.CloudUserid) ? "Sign in" : userName);
+        }
 
 
         /// <summary>
@@ -478,9 +568,8 @@ namespace HMark
                     else
                     {
                         string recentDate = MultiLingual.Default.RecentDate;
-                        // The date is compared in "yyyy/MM/dd" form, the same form written below.
-                        // The check reads RecentDate from settings, while the update writes
-                        // UI.xml.
+                        // The date is compared in "yyyy/MM/dd" form, the same form written below
+                        // into the node that RecentDate reads.
                         if (recentDate == DateTime.Now.ToString("yyyy/MM/dd"))
                         {
                             continue;
@@ -519,6 +608,10 @@ namespace HMark
 
         private void OnHideMain() => this.HideMain();
 
+        private void HideMain() => this.WindowState = FormWindowState.Minimized;
+
+        private void BtnMinimize_Click(object sender, EventArgs e) => OnHideMain();
+
         private void SwitchUserConfiguration(object o, EventArgs a)
         {
             SetStateOfControl();
@@ -553,6 +646,29 @@ namespace HMark
 
         private void OpenUrl5() => Process.Start(url);
         private void OnUploadTemplate() => this.Uploadtemplate();
+
+        private void ToolBarButtonUploadTemplate_Click(object sender, EventArgs e) => OnUploadTemplate();
+
+        private void ToolWebsite_Click(object sender, EventArgs e)
+        {
+            url = (string)ToolWebsite.Tag;
+            OpenUrl1();
+        }
+
+        /// <summary>
+        /// Nobody signed in is asked to sign in first.
+        /// </summary>
+        private void Uploadtemplate()
+        {
+            if (string.IsNullOrEmpty(Post.CloudUserid))
+            {
+                BtnUserSetting_Click(this, EventArgs.Empty);
+            }
+            if (!string.IsNullOrEmpty(Post.CloudUserid))
+            {
+                UploadActiveTemplate(Post.CloudUserid);
+            }
+        }
 
 
         private void UploadActiveTemplate(string x)
