@@ -63,7 +63,7 @@ namespace SignInHelper
         public static string LanguageMappingTable(string language) => language == "zh-cn" ? "zh_CN" : "en_US";
 
         /// <summary>A relative file lies in the program's folder; '\' in the name is a separator.</summary>
-        public static string FullPath(string file) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file.Replace('\\', Path.DirectorySeparatorChar));
+        internal static string FullPath(string file) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file.Replace('\\', Path.DirectorySeparatorChar));
 
         public static string Read(string file, string path, string defaultValue)
         {

@@ -15,7 +15,9 @@ public class SignInTests
         new XElement("UserInfo", new XElement("AccountNumber", account), new XElement("Password", password)).Save(UserInfo);
         try
         {
-            return LogIn.AutomaticLogon();
+            bool signedIn = false;
+            Helpers.CloseDialogsWhile(() => signedIn = LogIn.AutomaticLogon());
+            return signedIn;
         }
         finally
         {
@@ -34,6 +36,7 @@ public class SignInTests
         Assert.Equal("1002", Public.userId);
         Assert.Equal("Bobby", Public.userName);
 
+        Assert.False(SignInAs("ada@example.com", "wrong-password"));
         Assert.False(LogIn.AutomaticLogon());
     }
 
