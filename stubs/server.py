@@ -80,20 +80,23 @@ class Handler(BaseHTTPRequestHandler):
         self.reply({"data": entries}, "websites for " + language)
 
     def token_of(self):
+        """The user whose token the request carries; otherwise answers 401 and gives None."""
         userid = self.form.get("userid")
-        return userid if userid in tokens and tokens[userid] == self.headers.get("Auth-Token") else None
+        if userid in tokens and tokens[userid] == self.headers.get("Auth-Token"):
+            return userid
+        self.reply({"code": 401, "message": "Invalid token."}, "bad token")
 
     def first_time(self):
         userid = self.token_of()
         if userid is None:
-            return self.reply({"code": 401, "message": "Invalid token."}, "bad token")
+            return
         code = "10006" if userid in synced else "10005"
         self.reply({"code": 200, "data": {"code": code}}, f"user {userid} code {code}")
 
     def synchronous(self):
         userid = self.token_of()
         if userid is None:
-            return self.reply({"code": 401, "message": "Invalid token."}, "bad token")
+            return
         synced.add(userid)
         self.reply({"code": 200, "data": {"code": "10021"}}, f"user {userid} synchronised")
 
