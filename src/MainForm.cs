@@ -179,8 +179,10 @@ namespace HMark
                     // WM_NCHITTEST. The base handler runs first, and a result is replaced only
                     // when the cursor is within 5 pixels of an edge, so the borderless window can
                     // be resized from that band.
-                    Point vPoint = new Point((int)m.LParam & 0xFFFF,
-                        (int)m.LParam >> 16 & 0xFFFF);
+                    // Each coordinate is a signed 16-bit word, negative on a screen left of or above
+                    // the primary one.
+                    Point vPoint = new Point((short)((long)m.LParam & 0xFFFF),
+                        (short)((long)m.LParam >> 16 & 0xFFFF));
                     // The hit test arrives in screen coordinates and must be turned into client
                     // coordinates before it is compared with ClientSize.
                     vPoint = PointToClient(vPoint);
@@ -401,7 +403,8 @@ namespace HMark
         private bool GetDotNetVersion(string version)
         {
             string maxVersion = "0";
-            using (RegistryKey ndpKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "").OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\"))
+            using (RegistryKey baseKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ""))
+            using (RegistryKey ndpKey = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\"))
             {
                 foreach (string versionKeyName in ndpKey.GetSubKeyNames())
                 {
@@ -418,17 +421,20 @@ namespace HMark
                         // Full.
                         if (name != "")
                         {
+                            versionKey.Close();
                             continue;
                         }
                         foreach (string subKeyName in versionKey.GetSubKeyNames())
                         {
                             RegistryKey subKey = versionKey.OpenSubKey(subKeyName);
                             name = (string)subKey.GetValue("Version", "");
+                            subKey.Close();
                             if (string.Compare(name, maxVersion) > 0)
                             {
                                 maxVersion = name;
                             }
                         }
+                        versionKey.Close();
                     }
                 }
             }
@@ -458,7 +464,7 @@ namespace HMark
                 {
 
 
-                    BtnUserSetting.BackgroundImage = Properties.Resources.HMark_Login;
+                    Invoke((Action)(() => BtnUserSetting.BackgroundImage = Properties.Resources.HMark_Login));
                 }
                 else
                 {
@@ -483,7 +489,7 @@ namespace HMark
                         // Image.FromFile keeps the file locked, and the copy lets the next logon
                         // delete it.
                         System.Drawing.Image resizeImage = new Bitmap(preImage);//转换
-                        BtnUserSetting.BackgroundImage = resizeImage;
+                        Invoke((Action)(() => BtnUserSetting.BackgroundImage = resizeImage));
                         preImage.Dispose();
                     }
                 }
@@ -522,7 +528,7 @@ namespace HMark
                 string postData = BuildJsonData(clientId, pageTitle, storedValue).Replace("currentstep", "running");
                 try
                 {
-                    HttpWebResponse response = PostData(url, postData);
+                    using (HttpWebResponse response = PostData(url, postData))
                     if (response.StatusCode == HttpStatusCode.NoContent)
                     {
                     }
@@ -587,7 +593,7 @@ namespace HMark
 
                     try
                     {
-                        HttpWebResponse response = PostData(url, postData);
+                        using (HttpWebResponse response = PostData(url, postData))
                         if (response.StatusCode == HttpStatusCode.NoContent)
                         {
                         }
@@ -686,15 +692,17 @@ namespace HMark
                 // The canvas is filled white before the cards are drawn, so transparent areas come
                 // out white in the BMP preview.
                 Graphics g = Graphics.FromImage(imgCanvas);
-                g.FillRectangle(new SolidBrush(Color.White),
+                g.FillRectangle(Brushes.White,
                               new RectangleF(0, 0, imgCanvas.Width, imgCanvas.Height));
                 currentDrawArea.GraphicsList.CardsDraw(g);
+                g.Dispose();
 
 
 
                 // The preview BMP and the .HMark path share one base name in the temp folder.
                 string path = AppDomain.CurrentDomain.BaseDirectory + "temp" + "\\" + Path.GetFileNameWithoutExtension(activeDoc.FileName);
                 imgCanvas.Save(path + ".bmp");
+                imgCanvas.Dispose();
                 path += ".HMark";
                 // The size is area pixels × 8 / Note / Dpi, rounded by Convert.ToInt32. For
                 // example, 800 px × 8 / 8 / 8 gives 100. Decimal division throws if Note or Dpi is
@@ -810,8 +818,11 @@ namespace HMark
                 // default link.
                 if (reformJson != null && reformJson.data != null && reformJson.data.Count > 0)
                 {
-                    this.ToolWebsite.Text = reformJson.data[0].translate_name;
-                    this.ToolWebsite.Tag = reformJson.data[0].address;
+                    Invoke((Action)(() =>
+                    {
+                        this.ToolWebsite.Text = reformJson.data[0].translate_name;
+                        this.ToolWebsite.Tag = reformJson.data[0].address;
+                    }));
                 }
             }
             catch
@@ -825,7 +836,7 @@ namespace HMark
             {
                 // A missing or non-boolean setting makes bool.Parse throw, and that is treated as
                 // "no automatic logon".
-                if (bool.Parse(LanguageAdmin.Read(XML._UserFileXML,
+                if (bool.Parse(LanguageAdmin.Read(System.Windows.Forms.Application.StartupPath.ToString() + "\\" + XML._UserFileXML,
                                 "UserSettingInfo/AutomaticLogon", "")))
 
                     AutomaticLogon();

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DockForms;
 using HMark;
@@ -28,6 +29,28 @@ internal static class Helpers
         label.Show(Field<DockPanel>(form, "dockPanel"), DockState.Document);
         label.UpdateFileName(file);
         return form;
+    }
+
+    /// <summary>
+    /// Runs a method of the window on a pool thread, as its start-up does, and handles the window's
+    /// messages until it ends. The window and the control that the method changes have their
+    /// handles, as once shown, and Windows Forms' cross-thread check is on, as under a debugger, so
+    /// a control changed from that thread fails.
+    /// </summary>
+    public static void CallOnPoolThread(MainForm form, Control changed, string method)
+    {
+        _ = form.Handle;
+        _ = changed.Handle;
+        Control.CheckForIllegalCrossThreadCalls = true;
+        try
+        {
+            Task task = Task.Run(() => Call(form, method));
+            while (!task.Wait(10)) Application.DoEvents();
+        }
+        finally
+        {
+            Control.CheckForIllegalCrossThreadCalls = false;
+        }
     }
 
     /// <summary>Runs action and closes every modal dialog that it opens, from a Windows Forms timer.</summary>

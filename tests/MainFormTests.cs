@@ -23,8 +23,8 @@ public class MainFormTests
         Assert.IsType<NotImplementedException>(end);
         Assert.Contains("tourist_" + ComputerInfo.GetMachineCode(), File.ReadAllLines(Path.Combine(Store, "visitors.txt")));
 
-        Call(form, "LoadToolWebsite");
         Button toolWebsite = Field<Button>(form, "ToolWebsite");
+        CallOnPoolThread(form, toolWebsite, "LoadToolWebsite");
         Assert.Equal("Label tools", toolWebsite.Text);
         Assert.Equal("https://www.labeltool.example/en/tools", toolWebsite.Tag);
     }

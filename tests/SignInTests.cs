@@ -1,8 +1,13 @@
 using System;
+using System.Drawing;
 using System.IO;
+using System.Threading;
+using System.Windows.Forms;
 using System.Xml.Linq;
+using HMark;
 using HMark.SignIn;
 using SignInHelper;
+using Tools;
 using Xunit;
 
 public class SignInTests
@@ -10,13 +15,13 @@ public class SignInTests
     private static readonly string UserInfo = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserInfo");
 
     /// <summary>Signs in as automatic logon does, from a saved account that is removed afterwards.</summary>
-    private static bool SignInAs(string account, string password)
+    private static bool SignInAs(string account, string password, Func<bool> logon = null)
     {
         new XElement("UserInfo", new XElement("AccountNumber", account), new XElement("Password", password)).Save(UserInfo);
         try
         {
             bool signedIn = false;
-            Helpers.CloseDialogsWhile(() => signedIn = LogIn.AutomaticLogon());
+            Helpers.CloseDialogsWhile(() => signedIn = (logon ?? LogIn.AutomaticLogon)());
             return signedIn;
         }
         finally
@@ -35,6 +40,15 @@ public class SignInTests
         Assert.True(SignInAs("13800000002", "secret-bob"));
         Assert.Equal("1002", Public.userId);
         Assert.Equal("Bobby", Public.userName);
+
+        // The window signs in from a pool thread at start-up and shows the avatar from the service.
+        MainForm form = new MainForm();
+        Button avatar = Helpers.Field<Button>(form, "BtnUserSetting");
+        Assert.True(SignInAs("ada@example.com", "secret-ada", () => { Helpers.CallOnPoolThread(form, avatar, "TryAutomaticLogon"); return true; }));
+        Assert.Equal("1001", Post.CloudUserid);
+        Assert.Equal(Color.FromArgb(255, 120, 160, 220), ((Bitmap)avatar.BackgroundImage).GetPixel(0, 0));
+        // The first-time check and its sync follow the avatar.
+        Assert.True(SpinWait.SpinUntil(() => File.ReadAllText(Path.Combine(Helpers.Store, "server.log")).Contains("user 1001 synchronised"), 5000));
 
         Assert.False(SignInAs("ada@example.com", "wrong-password"));
         Assert.False(LogIn.AutomaticLogon());
