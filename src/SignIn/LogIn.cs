@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Drawing;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Newtonsoft.Json;
@@ -13,30 +14,30 @@ namespace HMark.SignIn
 {
 	internal class LogIn
 	{
-		public static bool Signin(string languge, Color Back, out string accountNumber, out string userId, out string head_pic, out string phone, out string email, out string token, out string userName)
+		public static bool Signin(string language, Color backColor, out string accountNumber, out string userId, out string head_pic, out string phone, out string email, out string token, out string userName)
 		{
-			switch (languge)
+			switch (language)
 			{
 				case "zh-cn":
-					languge = "zh-cn";
+					language = "zh-cn";
 					break;
 				case "zh-hant":
-					languge = "en_US";
+					language = "en_US";
 					break;
 				case "en-us":
-					languge = "en-us";
+					language = "en-us";
 					break;
 				case "ja-jp":
-					languge = "ja-jp";
+					language = "ja-jp";
 					break;
 				case "es-es":
-					languge = "es-es";
+					language = "es-es";
 					break;
 				case "it-it":
-					languge = "it-it";
+					language = "it-it";
 					break;
 			}
-			languge = ((languge == "zh-cn") ? languge : "en_US");
+			language = ((language == "zh-cn") ? language : "en_US");
 			accountNumber = string.Empty;
 			userId = string.Empty;
 			head_pic = string.Empty;
@@ -49,8 +50,8 @@ namespace HMark.SignIn
 			{
 				SignInHelper.Struct.appKey = LogIn.appKey;
 				SignInHelper.Struct.appId = LogIn.appId;
-				SignInHelper.Struct.BackgroundColor = Back;
-				LanguageAdmin._DefaultLanguage = languge;
+				SignInHelper.Struct.BackgroundColor = backColor;
+				LanguageAdmin._DefaultLanguage = language;
 				using (FormLogIn formLogIn = new FormLogIn())
 				{
 					formLogIn.StartPosition = FormStartPosition.CenterParent;
@@ -103,8 +104,7 @@ namespace HMark.SignIn
 						signInEmail.email = account.Replace("\t", "");
 						signInEmail.accountType = "email";
 						signInEmail.password = password.Replace("\t", "");
-						bool flag = signInEmail.password.Length < 6 || signInEmail.password.Length > 16;
-						if (flag)
+						if (signInEmail.password.Length < 6 || signInEmail.password.Length > 16)
 						{
 							MessageBox.Show(MultiLingual.PublicLanguage._Plsbb);
 							result = false;
@@ -115,10 +115,9 @@ namespace HMark.SignIn
 							ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 							signInEmail.timestamp = Public.GettimeStamp(DateTime.Now);
 							IDictionary<string, string> dictionary = new SortedDictionary<string, string>();
-							foreach (global::System.Reflection.FieldInfo fieldInfo in signInEmail.GetType().GetFields())
+							foreach (FieldInfo fieldInfo in signInEmail.GetType().GetFields())
 							{
-								bool flag2 = fieldInfo.Name == "signature";
-								if (flag2)
+								if (fieldInfo.Name == "signature")
 								{
 									dictionary.Add("appKey", SignInHelper.Struct.appKey);
 								}
@@ -129,17 +128,16 @@ namespace HMark.SignIn
 							}
 							signInEmail.signature = Public.SHA(Public.GetSignContent(dictionary));
 							NameValueCollection nameValueCollection = new NameValueCollection();
-							foreach (global::System.Reflection.FieldInfo fieldInfo2 in signInEmail.GetType().GetFields())
+							foreach (FieldInfo fieldInfo in signInEmail.GetType().GetFields())
 							{
-								nameValueCollection.Add(fieldInfo2.Name, fieldInfo2.GetValue(signInEmail).ToString());
+								nameValueCollection.Add(fieldInfo.Name, fieldInfo.GetValue(signInEmail).ToString());
 							}
 							WebClient webClient = new WebClient();
 							webClient.Headers.Add("Client-Type", LanguageAdmin.LanguageMappingTable(LanguageAdmin._DefaultLanguage));
 							byte[] bytes = webClient.UploadValues(MultiLingual.Default.RegisterURL, "POST", nameValueCollection);
 							value = Encoding.UTF8.GetString(bytes);
 							RegistrationReturn1 registrationReturn = JsonConvert.DeserializeObject<RegistrationReturn1>(value);
-							bool flag3 = registrationReturn.Success.ToLower() == "true";
-							if (flag3)
+							if (registrationReturn.Success.ToLower() == "true")
 							{
 								Public.userId = registrationReturn.data.userid;
 								Public.head_pic = registrationReturn.data.head_pic;
@@ -160,8 +158,7 @@ namespace HMark.SignIn
 					}
 					else
 					{
-						bool flag4 = Public.IsPhoneNumber(account.Replace("\t", ""));
-						if (flag4)
+						if (Public.IsPhoneNumber(account.Replace("\t", "")))
 						{
 							SignInHelper.Struct.SignIn signIn = default(SignInHelper.Struct.SignIn);
 							signIn.phone = account.Replace("\t", "");
@@ -171,8 +168,7 @@ namespace HMark.SignIn
 							signIn.appId = SignInHelper.Struct.appId;
 							signIn.accountType = "mobile";
 							signIn.password = password.Replace("\t", "");
-							bool flag5 = signIn.password.Length < 6 || signIn.password.Length > 16;
-							if (flag5)
+							if (signIn.password.Length < 6 || signIn.password.Length > 16)
 							{
 								MessageBox.Show(MultiLingual.PublicLanguage._Plsbb);
 								result = false;
@@ -180,48 +176,46 @@ namespace HMark.SignIn
 							else
 							{
 								signIn.timestamp = Public.GettimeStamp(DateTime.Now);
-								IDictionary<string, string> dictionary2 = new SortedDictionary<string, string>();
-								foreach (global::System.Reflection.FieldInfo fieldInfo3 in signIn.GetType().GetFields())
+								IDictionary<string, string> dictionary = new SortedDictionary<string, string>();
+								foreach (FieldInfo fieldInfo in signIn.GetType().GetFields())
 								{
-									bool flag6 = fieldInfo3.Name == "signature";
-									if (flag6)
+									if (fieldInfo.Name == "signature")
 									{
-										dictionary2.Add("appKey", SignInHelper.Struct.appKey);
+										dictionary.Add("appKey", SignInHelper.Struct.appKey);
 									}
 									else
 									{
-										dictionary2.Add(fieldInfo3.Name, fieldInfo3.GetValue(signIn).ToString());
+										dictionary.Add(fieldInfo.Name, fieldInfo.GetValue(signIn).ToString());
 									}
 								}
-								signIn.signature = Public.SHA(Public.GetSignContent(dictionary2));
-								NameValueCollection nameValueCollection2 = new NameValueCollection();
-								foreach (global::System.Reflection.FieldInfo fieldInfo4 in signIn.GetType().GetFields())
+								signIn.signature = Public.SHA(Public.GetSignContent(dictionary));
+								NameValueCollection nameValueCollection = new NameValueCollection();
+								foreach (FieldInfo fieldInfo in signIn.GetType().GetFields())
 								{
-									nameValueCollection2.Add(fieldInfo4.Name, fieldInfo4.GetValue(signIn).ToString());
+									nameValueCollection.Add(fieldInfo.Name, fieldInfo.GetValue(signIn).ToString());
 								}
-								WebClient webClient2 = new WebClient();
+								WebClient webClient = new WebClient();
 								ServicePointManager.Expect100Continue = true;
 								ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-								webClient2.Headers.Add("Client-Type", LanguageAdmin.LanguageMappingTable(LanguageAdmin._DefaultLanguage));
-								byte[] bytes2 = webClient2.UploadValues(MultiLingual.Default.RegisterURL, "POST", nameValueCollection2);
-								value = Encoding.UTF8.GetString(bytes2);
-								RegistrationReturn1 registrationReturn2 = JsonConvert.DeserializeObject<RegistrationReturn1>(value);
-								bool flag7 = registrationReturn2.Success.ToLower() == "true";
-								if (flag7)
+								webClient.Headers.Add("Client-Type", LanguageAdmin.LanguageMappingTable(LanguageAdmin._DefaultLanguage));
+								byte[] bytes = webClient.UploadValues(MultiLingual.Default.RegisterURL, "POST", nameValueCollection);
+								value = Encoding.UTF8.GetString(bytes);
+								RegistrationReturn1 registrationReturn = JsonConvert.DeserializeObject<RegistrationReturn1>(value);
+								if (registrationReturn.Success.ToLower() == "true")
 								{
-									Public.userId = registrationReturn2.data.userid;
-									Public.head_pic = registrationReturn2.data.head_pic;
-									Public.token = registrationReturn2.data.token;
-									Public.phone = registrationReturn2.data.phone;
-									Public.email = registrationReturn2.data.email;
-									Public.userName = registrationReturn2.data.username;
+									Public.userId = registrationReturn.data.userid;
+									Public.head_pic = registrationReturn.data.head_pic;
+									Public.token = registrationReturn.data.token;
+									Public.phone = registrationReturn.data.phone;
+									Public.email = registrationReturn.data.email;
+									Public.userName = registrationReturn.data.username;
 									SignInHelper.Struct.accountNumber = signIn.phone;
 									LogIn.GetUserInfo();
 									result = true;
 								}
 								else
 								{
-									MessageBox.Show(registrationReturn2.Reason);
+									MessageBox.Show(registrationReturn.Reason);
 									result = false;
 								}
 							}
@@ -258,10 +252,9 @@ namespace HMark.SignIn
 				getUserInfo.timestamp = Public.GettimeStamp(DateTime.Now);
 				getUserInfo.userId = Public.userId;
 				SortedDictionary<string, string> sortedDictionary = new SortedDictionary<string, string>();
-				foreach (global::System.Reflection.FieldInfo fieldInfo in getUserInfo.GetType().GetFields())
+				foreach (FieldInfo fieldInfo in getUserInfo.GetType().GetFields())
 				{
-					bool flag = fieldInfo.Name == "signature";
-					if (flag)
+					if (fieldInfo.Name == "signature")
 					{
 						sortedDictionary.Add("appKey", SignInHelper.Struct.appKey);
 					}
@@ -272,19 +265,17 @@ namespace HMark.SignIn
 				}
 				getUserInfo.signature = Public.SHA(Public.GetSignContent(sortedDictionary));
 				NameValueCollection nameValueCollection = new NameValueCollection();
-				foreach (global::System.Reflection.FieldInfo fieldInfo2 in getUserInfo.GetType().GetFields())
+				foreach (FieldInfo fieldInfo in getUserInfo.GetType().GetFields())
 				{
-					nameValueCollection.Add(fieldInfo2.Name, fieldInfo2.GetValue(getUserInfo).ToString());
+					nameValueCollection.Add(fieldInfo.Name, fieldInfo.GetValue(getUserInfo).ToString());
 				}
 				byte[] bytes = new WebClient().UploadValues(registerURL, "POST", nameValueCollection);
 				string text = Encoding.UTF8.GetString(bytes);
 				RegistrationReturn1 registrationReturn = JsonConvert.DeserializeObject<RegistrationReturn1>(text);
-				bool flag2 = registrationReturn.Success.ToLower() == "true";
-				if (flag2)
+				if (registrationReturn.Success.ToLower() == "true")
 				{
 					string nickname = registrationReturn.data.nickname;
-					bool flag3 = !string.IsNullOrEmpty(nickname);
-					if (flag3)
+					if (!string.IsNullOrEmpty(nickname))
 					{
 						Public.userName = nickname;
 					}
@@ -312,8 +303,7 @@ namespace HMark.SignIn
 				byte[] bytes = webClient.UploadValues(MultiLingual.Default.FirstTime, "POST", nameValueCollection);
 				string text = Encoding.UTF8.GetString(bytes).Replace("\ufeff\ufeff", "");
 				StructFirstTime structFirstTime = JsonConvert.DeserializeObject<StructFirstTime>(text);
-				bool flag = structFirstTime.code == 200 && structFirstTime.data.code == "10005";
-				if (flag)
+				if (structFirstTime.code == 200 && structFirstTime.data.code == "10005")
 				{
 					result = LogIn.Synchronous(token, userId);
 				}
@@ -346,8 +336,7 @@ namespace HMark.SignIn
 				byte[] bytes = webClient.UploadValues(MultiLingual.Default.Synchronous, "POST", nameValueCollection);
 				string text = Encoding.UTF8.GetString(bytes).Replace("\ufeff\ufeff", "");
 				StructFirstTime structFirstTime = JsonConvert.DeserializeObject<StructFirstTime>(text);
-				bool flag = structFirstTime.code == 200 && structFirstTime.data.code == "10021";
-				if (flag)
+				if (structFirstTime.code == 200 && structFirstTime.data.code == "10021")
 				{
 					result = 0;
 				}
