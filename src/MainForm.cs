@@ -73,14 +73,13 @@ namespace HMark
         private void MenuItemFileSave_Click(object sender, EventArgs e)
         {//另存为
 
-            // The temp folder is created first, because DelectDir and the record file copy below
+            // The temp folder is created first, because DeleteDir and the record file copy below
             // both assume it exists.
             string temp = System.AppDomain.CurrentDomain.BaseDirectory + "temp\\";
             System.IO.Directory.CreateDirectory(temp);
-            Hepler.Preview.DelectDir(temp);
+            Hepler.Preview.DeleteDir(temp);
             LabelDoc activeDoc = (LabelDoc)dockPanel.ActiveDocument;
             string fileName = activeDoc.FileName;
-            string OpentFilePath = activeDoc.OpentFilePath;
 
 
             // SaveNew may change fileName through ref. On cancel or failure it returns false and
@@ -128,7 +127,7 @@ namespace HMark
         private void SaveFile()
         {
             LabelDoc doc = (LabelDoc)dockPanel.ActiveDocument;
-            Hepler.Preview.Save(docManager, doc.FileName, doc.OpentFilePath, doc);
+            Hepler.Preview.Save(docManager, doc.FileName, doc.OpenFilePath, doc);
         }
 
         #endregion
@@ -251,9 +250,9 @@ namespace HMark
         private void VisitorLogin()
         {
             // 访客登录
-            Task VisitorLogin = new Task(RegisterVisitor);
+            Task visitorLoginTask = new Task(RegisterVisitor);
 
-            VisitorLogin.Start();
+            visitorLoginTask.Start();
 
             Task toolWebsiteTask = new Task(LoadToolWebsite);
 
@@ -296,7 +295,7 @@ namespace HMark
         /// Unlike BuildJsonData, both ids are sent as MD5 hex digests, and the event also carries a
         /// fixed Count and a signature.
         /// </summary>
-        private static string BuildJsonData1(string clientId, string pageTitle, string userId = null)
+        private static string BuildSignedStatusJsonData(string clientId, string pageTitle, string userId = null)
         {
 
             var postData = new
@@ -319,7 +318,7 @@ namespace HMark
             return Newtonsoft.Json.JsonConvert.SerializeObject(postData);
         }
 
-        private static string BuildJsonData2(string clientId, string userId = null)
+        private static string BuildCreateJsonData(string clientId, string userId = null)
         {
 
             var postData = new
@@ -338,7 +337,7 @@ namespace HMark
         }
 
 
-        private static string BuildJsonData3(string clientId, string userId = null)
+        private static string BuildUsingTimeJsonData(string clientId, string userId = null)
         {
 
             var postData = new
@@ -400,7 +399,7 @@ namespace HMark
         /// than the argument. The comparison is an ordinal-by-culture string comparison, not a
         /// numeric one: "4.10" sorts below "4.8".
         /// </summary>
-        private bool GetDotNetVersion(string version)
+        private bool IsDotNetNewerThan(string version)
         {
             string maxVersion = "0";
             using (RegistryKey baseKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ""))
@@ -495,12 +494,12 @@ namespace HMark
                 }
                 if (MultiLingual.Default.Version == Versionenumeration.OfficialVersionen)
                 {
-                    Task task3 = new Task(() =>
+                    Task firstTimeTask = new Task(() =>
                     {
                         HMark.SignIn.LogIn.FirstTime(SignInHelper.Public.token, SignInHelper.Public.userId);
 
                     });
-                    task3.Start();
+                    firstTimeTask.Start();
 
                 }
 
@@ -510,7 +509,7 @@ namespace HMark
 
         private void BuryingPoint()
         {
-            Task task1 = new Task(() =>
+            Task statusTask = new Task(() =>
             {
                 // The visitor client id is derived from the machine code, so the same machine
                 // always reports under the same id.
@@ -521,7 +520,7 @@ namespace HMark
                 string measurementId = MultiLingual.Default.MeasurementId;
                 string apiSecret = MultiLingual.Default.ApiSecret;
                 string url = "https://www.google-analytics.com/mp/collect" + "?measurement_id=" + measurementId + "&api_secret=" + apiSecret;
-                string storedValue = SignInHelper.LanguageAdmin.Read(System.Windows.Forms.Application.StartupPath.ToString() + "\\" + XML._UserFileXML,
+                string storedValue = SignInHelper.LanguageAdmin.Read(System.Windows.Forms.Application.StartupPath + "\\" + XML._UserFileXML,
                     "UserSettingInfo/User", "");
 
                 // The Replace only matters if "currentstep" occurs in the serialized text.
@@ -541,9 +540,9 @@ namespace HMark
                 }
             });
 
-            task1.Start();
+            statusTask.Start();
 
-            Task task2 = new Task(() =>
+            Task eventsTask = new Task(() =>
             {
                 // Three passes send three events: i=0 sends status, i=1 sends create only when
                 // Create is set, and i=2 sends Using_time at most once per calendar day.
@@ -560,7 +559,7 @@ namespace HMark
 
                     if (i == 0)
                     {
-                        postData = BuildJsonData1(clientId, pageTitle, userId).Replace("currentstep", "running");
+                        postData = BuildSignedStatusJsonData(clientId, pageTitle, userId).Replace("currentstep", "running");
                     }
                     else if (i == 1)
                     {
@@ -569,7 +568,7 @@ namespace HMark
                             continue;
                         }
 
-                        postData = BuildJsonData2(clientId, userId);
+                        postData = BuildCreateJsonData(clientId, userId);
                     }
                     else
                     {
@@ -581,13 +580,13 @@ namespace HMark
                             continue;
                         }
 
-                        string temp = System.Windows.Forms.Application.StartupPath.ToString() + @"\Lib\UI.xml";
+                        string uiFilePath = System.Windows.Forms.Application.StartupPath + @"\Lib\UI.xml";
 
                         // The day is recorded before the send, so a failed post is not retried
                         // that day.
-                        XmlHelper<object>.Update(temp, "UI_InTerface/Data/Handle", "", DateTime.Now.Date.ToString("yyyy/MM/dd"));
+                        XmlHelper<object>.Update(uiFilePath, "UI_InTerface/Data/Handle", "", DateTime.Now.Date.ToString("yyyy/MM/dd"));
 
-                        postData = BuildJsonData3(clientId, userId);
+                        postData = BuildUsingTimeJsonData(clientId, userId);
 
                     }
 
@@ -607,7 +606,7 @@ namespace HMark
                 }
             });
 
-            task2.Start();
+            eventsTask.Start();
         }
 
         #endregion
@@ -651,7 +650,7 @@ namespace HMark
         private void OpenUrl4() => Process.Start(url);
 
         private void OpenUrl5() => Process.Start(url);
-        private void OnUploadTemplate() => this.Uploadtemplate();
+        private void OnUploadTemplate() => this.UploadTemplate();
 
         private void ToolBarButtonUploadTemplate_Click(object sender, EventArgs e) => OnUploadTemplate();
 
@@ -664,7 +663,7 @@ namespace HMark
         /// <summary>
         /// Nobody signed in is asked to sign in first.
         /// </summary>
-        private void Uploadtemplate()
+        private void UploadTemplate()
         {
             if (string.IsNullOrEmpty(Post.CloudUserid))
             {
@@ -677,14 +676,14 @@ namespace HMark
         }
 
 
-        private void UploadActiveTemplate(string x)
+        private void UploadActiveTemplate(string userId)
         {
             // The button is disabled to prevent a second upload while this one runs. It is
             // re-enabled on every path that returns normally.
             this.toolBarButtonUploadTemplate.Enabled = false;
             LabelDoc activeDoc = (LabelDoc)dockPanel.ActiveDocument;
             // The upload proceeds only when the document was saved first.
-            if (Hepler.Preview.Save(docManager, activeDoc.FileName, activeDoc.OpentFilePath, activeDoc))
+            if (Hepler.Preview.Save(docManager, activeDoc.FileName, activeDoc.OpenFilePath, activeDoc))
             {
                 Bitmap imgCanvas = new Bitmap(
                                      currentDrawArea.pictureArea.AreaSize.Width,
@@ -763,18 +762,18 @@ namespace HMark
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 wSubmit.Headers.Add("Language", SignInHelper.LanguageAdmin.LanguageMappingTable(SignInHelper.LanguageAdmin._DefaultLanguage));
                 byte[] responseArray = wSubmit.UploadValues(MultiLingual.Default.RegisterURL, "POST", nvc);
-                string responseToInput = System.Text.Encoding.UTF8.GetString(responseArray);
-                SignInHelper.Json.RegistrationReturn reformJson = JsonConvert.DeserializeObject<SignInHelper.Json.RegistrationReturn>(responseToInput);
-                if (reformJson != null && Convert.ToBoolean(reformJson.Success)) { }
+                string responseFromServer = System.Text.Encoding.UTF8.GetString(responseArray);
+                SignInHelper.Json.RegistrationReturn registrationReturn = JsonConvert.DeserializeObject<SignInHelper.Json.RegistrationReturn>(responseFromServer);
+                if (registrationReturn != null && Convert.ToBoolean(registrationReturn.Success)) { }
             }
             catch
             {
             }
 
             // This runs on a pool thread, so the update dialog is shown from a background thread.
-            bool dotNetVersion = GetDotNetVersion("4.8");
+            bool dotNetIsNewer = IsDotNetNewerThan("4.8");
 
-            if (dotNetVersion == false)
+            if (dotNetIsNewer == false)
             {
                 using (UpdateNetFramework fm = new UpdateNetFramework(CurrentLanguage.Substring(0, 2)))
                 {
@@ -788,7 +787,6 @@ namespace HMark
         {
             try
             {
-                string temp = MultiLingual.Default._DefaultLanguage;
                 if (MultiLingual.Default.Version == Versionenumeration.OfficialVersionzh)
                 {
                     // A default link is set before the request, so the button still works if the
@@ -812,16 +810,16 @@ namespace HMark
                 byte[] responseArray = wSubmit.UploadValues(MultiLingual.Default.ToolWebsite, "POST", nvc);
                 string responseFromServer = System.Text.Encoding.UTF8.GetString(responseArray);
 
-                Post.ToolWebsite reformJson = JsonConvert.DeserializeObject<Post.ToolWebsite>(responseFromServer);
+                Post.ToolWebsite toolWebsiteReturn = JsonConvert.DeserializeObject<Post.ToolWebsite>(responseFromServer);
 
                 // Only the first returned entry is used. An empty or missing list keeps the
                 // default link.
-                if (reformJson != null && reformJson.data != null && reformJson.data.Count > 0)
+                if (toolWebsiteReturn != null && toolWebsiteReturn.data != null && toolWebsiteReturn.data.Count > 0)
                 {
                     Invoke((Action)(() =>
                     {
-                        this.ToolWebsite.Text = reformJson.data[0].translate_name;
-                        this.ToolWebsite.Tag = reformJson.data[0].address;
+                        this.ToolWebsite.Text = toolWebsiteReturn.data[0].translate_name;
+                        this.ToolWebsite.Tag = toolWebsiteReturn.data[0].address;
                     }));
                 }
             }
@@ -836,7 +834,7 @@ namespace HMark
             {
                 // A missing or non-boolean setting makes bool.Parse throw, and that is treated as
                 // "no automatic logon".
-                if (bool.Parse(LanguageAdmin.Read(System.Windows.Forms.Application.StartupPath.ToString() + "\\" + XML._UserFileXML,
+                if (bool.Parse(LanguageAdmin.Read(System.Windows.Forms.Application.StartupPath + "\\" + XML._UserFileXML,
                                 "UserSettingInfo/AutomaticLogon", "")))
 
                     AutomaticLogon();

@@ -77,8 +77,8 @@ public class MainFormTests
     [Fact]
     public void UsageEventsCarryHashedIds()
     {
-        JObject status = JObject.Parse((string)Call(null, "BuildJsonData1", "client", "Registration", "tourist_1"));
-        JObject usingTime = JObject.Parse((string)Call(null, "BuildJsonData3", "client", "tourist_1"));
+        JObject status = JObject.Parse((string)Call(null, "BuildSignedStatusJsonData", "client", "Registration", "tourist_1"));
+        JObject usingTime = JObject.Parse((string)Call(null, "BuildUsingTimeJsonData", "client", "tourist_1"));
         foreach (JObject body in new[] { status, usingTime })
         {
             Assert.Equal("62608e08adc29a8d6dbc9754e659f125", (string)body["client_id"]);

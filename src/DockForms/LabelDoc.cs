@@ -14,7 +14,7 @@ namespace DockForms
         public string FileName { get; private set; }
 
         /// <summary>The file the document was saved to or opened from, empty for a new label.</summary>
-        public string OpentFilePath { get; private set; } = "";
+        public string OpenFilePath { get; private set; } = "";
 
         public LabelDoc(string fileName)
         {
@@ -24,7 +24,7 @@ namespace DockForms
 
         public void UpdateFileName(string fileName)
         {
-            FileName = OpentFilePath = fileName;
+            FileName = OpenFilePath = fileName;
             Text = Path.GetFileName(fileName);
         }
     }

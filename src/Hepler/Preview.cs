@@ -8,7 +8,7 @@ namespace HMark.Hepler
     public static class Preview
     {
         /// <summary>Deletes what the folder holds and keeps the folder.</summary>
-        public static void DelectDir(string dir)
+        public static void DeleteDir(string dir)
         {
             foreach (string file in Directory.GetFiles(dir)) File.Delete(file);
             foreach (string subDir in Directory.GetDirectories(dir)) Directory.Delete(subDir, true);
@@ -18,9 +18,9 @@ namespace HMark.Hepler
         /// Saves the document to its file, asking for a name when it has none yet. The record file
         /// that SaveDocument leaves becomes the file and the upload copy in the temp folder.
         /// </summary>
-        public static bool Save(DocManager docManager, string fileName, string opentFilePath, LabelDoc doc)
+        public static bool Save(DocManager docManager, string fileName, string openFilePath, LabelDoc doc)
         {
-            SaveType type = string.IsNullOrEmpty(opentFilePath) ? SaveType.SaveNew : SaveType.Save;
+            SaveType type = string.IsNullOrEmpty(openFilePath) ? SaveType.SaveNew : SaveType.Save;
             if (!docManager.SaveDocument(type, ref fileName))
             {
                 return false;
