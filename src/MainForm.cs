@@ -194,13 +194,13 @@ namespace HMark
                             m.Result = (IntPtr)13;
                         else if (vPoint.Y >= ClientSize.Height - 5)
                             m.Result = (IntPtr)16;
-                        else m.Result = (IntPtr)(10);
+                        else m.Result = (IntPtr)10;
                     else if (vPoint.X >= ClientSize.Width - 5)
                         if (vPoint.Y <= 5)
                             m.Result = (IntPtr)14;
                         else if (vPoint.Y >= ClientSize.Height - 5)
                             m.Result = (IntPtr)17;
-                        else m.Result = (IntPtr)(11);
+                        else m.Result = (IntPtr)11;
                     else if (vPoint.Y <= 5)
                         m.Result = (IntPtr)12;
                     else if (vPoint.Y >= ClientSize.Height - 5)
